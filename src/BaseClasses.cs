@@ -43,6 +43,12 @@ namespace FIX.Common
 			return m_Key.GetHashCode();
 		}
 
+		public override bool Equals(object obj)
+		{
+			UniqueDescriptor<T> uniqueDescriptor = obj as UniqueDescriptor<T>;
+			return uniqueDescriptor != null && m_Key.Equals(uniqueDescriptor.m_Key);
+		}
+
 		/// <summary>
 		/// The unique ID is the key's hash code boxed as an int, so two different keys with the
 		/// same hash share an ID.

@@ -24,7 +24,7 @@ namespace FIX.Common
                         freeCell = i;
                     }
                 }
-                if (m_StoreItemList[i] != null && m_StoreItemList[i].Equals(storeItem))
+                if (m_StoreItemList[i] != null && ((ItemKeyComparer)m_StoreItemList[i]).Equals(storeItem))
                 {
                     m_StoreItemList[i] = storeItem;
                 }
@@ -44,7 +44,7 @@ namespace FIX.Common
         {
             for (int i = 0; i < m_StoreItemList.Length; i++)
             {
-                if (m_StoreItemList[i] != null && m_StoreItemList[i].Equals(key))
+                if (m_StoreItemList[i] != null && ((ItemKeyComparer)m_StoreItemList[i]).Equals(key))
                 {
                     return m_StoreItemList[i];
                 }
@@ -56,7 +56,7 @@ namespace FIX.Common
         {
             for (int i = 0; i < m_StoreItemList.Length; i++)
             {
-                if (m_StoreItemList[i] != null && m_StoreItemList[i].Equals(key))
+                if (m_StoreItemList[i] != null && ((ItemKeyComparer)m_StoreItemList[i]).Equals(key))
                 {
                     m_StoreItemList[i] = null;
                     return;

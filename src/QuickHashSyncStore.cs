@@ -70,7 +70,8 @@ namespace FIX.Common
 
         private void ClearQuickList()
         {
-
+            Array.Clear(quickList, 0, quickList.Length);
+            currentQuickPos = -1;
         }
 
         private void AddInQuickList(object key, object item)
@@ -158,6 +159,7 @@ namespace FIX.Common
                 try
                 {
                     this.StoreItemList[key] = value;
+                    ClearQuickList();
                 }
                 finally
                 {
@@ -258,6 +260,7 @@ namespace FIX.Common
             try
             {
                 this.m_StoreItemList.Remove(key);
+                ClearQuickList();
             }
             finally
             {
@@ -271,6 +274,7 @@ namespace FIX.Common
             try
             {
                 this.m_StoreItemList.Clear();
+                ClearQuickList();
             }
             finally
             {

@@ -168,12 +168,26 @@ namespace FIX.Common
 
         public static IStoreDict CreateFixedArrayDictStore(string name, bool synchronized, int capacity)
         {
-            return null;
+            if (synchronized)
+            {
+                return null;
+            }
+            else
+            {
+                return new FixedArrayDictStore(name, capacity);
+            }
         }
 
         public static IStoreDict CreateFixedArrayDictStore(string name, bool synchronized, int capacity, Type type)
         {
-            return null;
+            if (synchronized)
+            {
+                return null;
+            }
+            else
+            {
+                return new FixedArrayDictStore(name, capacity, type);
+            }
         }
 
         public static IStoreList CreateListStore(string name, bool synchronized)
@@ -292,6 +306,11 @@ namespace FIX.Common
         public static IStoreDict CreateQuickHashSyncStore(string name, Type type, int quickListSize)
         {
             return new QuickHashSyncStore(name, type, quickListSize);
+        }
+
+        public static FIX.Common.Store.IStoreQueue CreateQueueStore(string name)
+        {
+            return new FIX.Common.Store.QueueStore();
         }
     }
 }

@@ -4,7 +4,7 @@ namespace FIX.Common.Store
 	/// Summary description for QueueStore.
 	/// </summary>
 	/// 
-	internal class QueueStore
+	internal class QueueStore : IStoreQueue
 	{
 		#region Variables
 		private IStoreQueueItem Head = null; // front of queue
@@ -12,7 +12,7 @@ namespace FIX.Common.Store
 		#endregion
 
 		#region Properties
-		private string Name 
+		public string Name 
 		{
 			get 
 			{
@@ -23,8 +23,12 @@ namespace FIX.Common.Store
 		#region Methods
 		public object[] GetItemList()
 		{
-			object[] objArray = null;
-            return objArray;
+			System.Collections.ArrayList items = new System.Collections.ArrayList();
+			for (IStoreQueueItem item = Head; item != null; item = item.Next)
+			{
+				items.Add(item);
+			}
+			return items.ToArray();
         }
         
         /// <summary>
@@ -54,9 +58,24 @@ namespace FIX.Common.Store
         /// Pops an Item from the beginning of the Queue
         /// </summary>
         /// <returns></returns>
-        private IStoreQueueItem  Dequeue()
+        public IStoreQueueItem  Dequeue()
         {
-            return null;
+            IStoreQueueItem obj = Head;
+            if (obj != null)
+            {
+                Head = obj.Next;
+                if (Head == null)
+                {
+                    Tail = null;
+                }
+                else
+                {
+                    Head.Prev = null;
+                }
+                obj.Next = null;
+                obj.Prev = null;
+            }
+            return obj;
         }
 
 		#endregion
