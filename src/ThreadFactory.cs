@@ -68,9 +68,9 @@ namespace FIX.Common
                 }
                 lock(m_StoreThread)
                 {
-                    if(m_StoreThread.Contains(thread))
+                    if(m_StoreThread.Contains(thread.Name))
                     {
-                        m_StoreThread.Remove(thread);
+                        m_StoreThread.Remove(thread.Name);
                     }
                 }
 
