@@ -408,8 +408,8 @@ namespace FIX.Common
 
         public string GetHostPerformanceCounterInformation(string m_ProcessName)
         {
-            double handleCount = GetHandleCount("PSCUI.exe");
-            double threadcount = GetThreadCount("PSCUI.exe");
+            double handleCount = GetHandleCount(m_ProcessName);
+            double threadcount = GetThreadCount(m_ProcessName);
             double totalProcessCount = GetTotalThreadCount();
             double physicalMemoryBytes = GetAvailablePhysicalMemoryBytes();
             string str = "HandleCount=" + handleCount + "||ThreadCount = " + threadcount + "||ProcessCount=" + totalProcessCount + "|| ";
@@ -418,20 +418,19 @@ namespace FIX.Common
 
         public string GetBusinessPerformanceCountersInfo(string m_ProcessName)
         {
-            string str1 = "OrderCount= " + 100 + "||";
-            return str1;
+            return AppPerformance.GetCounters(PerformanceCategoryType.BUSINESS);
         }
 
         public string GetProcessPerformanceCounterInformation(string m_ProcessName)
         {
-            double processId = GetProcessID("PSCUI.exe");
-            double pageFaults = GetPageFaults("PSCUI.exe");
-            double workingSet = GetWorkingSet("PSCUI.exe");
-            double peakWorkingSet = GetWorkingSetPeak("PSCUI.exe");
-            double poolPagedBytes = GetPoolPagedBytes("PSCUI.exe");
-            double poolNonPagedBytes = GetPoolNonPagedBytes("PSCUI.exe");
-            double pageFileBytes = GetPageFileBytes("PSCUI.exe");
-            double threadCount = GetThreadCount("PSCUI.exe");
+            double processId = GetProcessID(m_ProcessName);
+            double pageFaults = GetPageFaults(m_ProcessName);
+            double workingSet = GetWorkingSet(m_ProcessName);
+            double peakWorkingSet = GetWorkingSetPeak(m_ProcessName);
+            double poolPagedBytes = GetPoolPagedBytes(m_ProcessName);
+            double poolNonPagedBytes = GetPoolNonPagedBytes(m_ProcessName);
+            double pageFileBytes = GetPageFileBytes(m_ProcessName);
+            double threadCount = GetThreadCount(m_ProcessName);
             string str = "ProcessID =" + processId + "|| PageFaults = " + pageFaults + "||ProcessCount =" + workingSet + "||Peak Working Set =||" + peakWorkingSet + "||Paged Pool= " + poolPagedBytes + "|| Non Paged Pool= " + poolNonPagedBytes + "PageFileBytes =" + pageFileBytes + "||";
             return str;
         }
