@@ -664,7 +664,8 @@ namespace FIX.Common
         }
         public static double GetElapsedNanosecs()
         {
-            return 0;
+            DateTime dtNow = DateTime.Now;
+            return (dtNow - StartTime).Ticks * 100.0;
         }
 
         public static bool AppPrevInstanceExists()
