@@ -33,7 +33,8 @@ namespace FIX.Common.Example
             File.Delete(logFile);
             LazyWriter log = new LazyWriter(logFile);
             log.Write(Methods.GetFormattedStringForLogging("orders sent: " + orders.Get().Length));
-            Thread.Sleep(200);
+            // The constructor writes a separator line; wait for the queued line after it.
+            SpinWait.SpinUntil(() => new FileInfo(logFile).Length > ("----------" + Environment.NewLine).Length, 5000);
             log.Dispose();
             Console.WriteLine("Log " + logFile + ":");
             Console.Write(File.ReadAllText(logFile));

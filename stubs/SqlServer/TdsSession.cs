@@ -21,8 +21,6 @@ namespace SqlServerStandIn
         const byte DoneToken = 0xFD, DoneProcToken = 0xFE, DoneInProcToken = 0xFF;
         const ushort SelectCommand = 0xC1;
         const ushort SpExecuteSql = 10;
-        // SQL_Latin1_General_CP1_CI_AS.
-        static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
         static readonly Regex SessionOption = new Regex(@"^\s*SET\s+(FMTONLY|NO_BROWSETABLE)\s+(ON|OFF)\s*;?", RegexOptions.IgnoreCase);
         static readonly Regex TrailingSessionOption = new Regex(@"\s*SET\s+(FMTONLY|NO_BROWSETABLE)\s+(ON|OFF)\s*;?\s*$", RegexOptions.IgnoreCase);
 
@@ -235,7 +233,7 @@ namespace SqlServerStandIn
                 m_PacketSize = packetSize;
             }
             output.EnvChange(1, database, "master");
-            output.EnvChangeBytes(7, Collation);
+            output.EnvChangeBytes(7, TdsColumn.Collation);
             output.EnvChange(4, m_PacketSize.ToString(), "4096");
             output.LoginAck();
             output.Done(DoneToken, 0, 0, 0);

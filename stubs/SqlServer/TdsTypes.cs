@@ -177,7 +177,8 @@ namespace SqlServerStandIn
         const byte IntN = 0x26, BitN = 0x68, FloatN = 0x6D, DecimalN = 0x6A, NVarChar = 0xE7, VarBinary = 0xA5,
             DateN = 0x28, TimeN = 0x29, DateTime2N = 0x2A, GuidN = 0x24;
         const int Max = 0xFFFF;
-        static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+        // SQL_Latin1_General_CP1_CI_AS, also the session's collation.
+        public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
         public readonly string Name;
         public readonly ushort Flags;

@@ -89,6 +89,7 @@ namespace System.Messaging
     {
         private const int PollMilliseconds = 10;
         private static long s_Sequence;
+        private static readonly int s_ProcessId = Process.GetCurrentProcess().Id;
 
         public MessageQueue()
         {
@@ -174,7 +175,7 @@ namespace System.Messaging
         {
             string folder = QueueFolder();
             string name = (MessagePriority.Highest - message.Priority) + "-" + DateTime.UtcNow.Ticks.ToString("D19") + "-"
-                + Interlocked.Increment(ref s_Sequence).ToString("D10") + "-" + Process.GetCurrentProcess().Id;
+                + Interlocked.Increment(ref s_Sequence).ToString("D10") + "-" + s_ProcessId;
             string temporary = System.IO.Path.Combine(folder, name + ".tmp");
             using (BinaryWriter writer = new BinaryWriter(File.Create(temporary)))
             {
@@ -252,7 +253,7 @@ namespace System.Messaging
             {
                 foreach (string file in MessageFiles())
                 {
-                    string taken = file + "." + Process.GetCurrentProcess().Id + "." + Thread.CurrentThread.ManagedThreadId + ".taken";
+                    string taken = file + "." + s_ProcessId + "." + Thread.CurrentThread.ManagedThreadId + ".taken";
                     try
                     {
                         File.Move(file, taken);
