@@ -40,6 +40,7 @@ namespace FIX.Common
                 foreach (string queueName in this.m_MessageQueues)
                 {
                     this.m_logString.Append(queueName);
+                    this.m_logString.Append(",");
                 }                
             }
             this.m_logWriter.Write(this.m_logString.ToString());

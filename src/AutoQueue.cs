@@ -332,7 +332,10 @@ namespace FIX.Common
 			while(true)
 			{
                 if (this.m_NormalQueue.Count == 0 && this.m_PriorityQueue.Count == 0)
+                {
                     this.m_QueueAutoResetNormal.Wait();
+                    this.m_QueueAutoResetNormal.Reset();
+                }
                 
 				breakCount = 0;
 				loop = Math.Min(m_ReadPriorityCount, m_PriorityQueue.Count);

@@ -27,6 +27,7 @@ namespace FIX.Common
                 if (m_StoreItemList[i] != null && ((ItemKeyComparer)m_StoreItemList[i]).Equals(storeItem))
                 {
                     m_StoreItemList[i] = storeItem;
+                    return;
                 }
             }
             if(freeCell!=-1)

@@ -271,9 +271,10 @@ namespace FIX.Common
         }
         private void SuspendThread()
         {
-            if (this.m_Thread != null && this.m_Thread.IsAlive)
+            if (this.m_Thread != null)
             {
-                this.m_Thread.Abort();
+                ThreadFactory.Instance.FreeThread(this.m_Thread);
+                this.m_Thread = null;
             }
         }
         public void Free()

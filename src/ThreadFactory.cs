@@ -119,7 +119,7 @@ namespace FIX.Common
             string[] ThreadStatus = new string[arrThreads.Length];
             for(int i=0;i<arrThreads.Length;i++)
             {
-                ThreadStatus[i]="Thread"+i+": "+arrThreads[i].Name+"_"+Enum.GetName(typeof(System.Threading.ThreadState),arrThreads[i].ThreadState);
+                ThreadStatus[i]="Thread"+i+": "+arrThreads[i].Name+"_"+arrThreads[i].ThreadState.ToString();
             }
             return ThreadStatus;
        }

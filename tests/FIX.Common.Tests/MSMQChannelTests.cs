@@ -64,9 +64,12 @@ namespace FIX.Common.Tests
             sender.Send(new byte[] { 1 });
             Assert.False(received.TryTake(out got, 300));
             Assert.Equal(1, sender.Count);
+            Assert.True(listener.StartListening().Success);
+            Assert.True(received.TryTake(out got, 10000));
+            Assert.Equal(new byte[] { 1 }, got);
+            listener.Free();
             sender.Execute(MSMQ_ACTION.DELETE);
             sender.Free();
-            listener.Free();
         }
 
         [Fact]

@@ -72,15 +72,16 @@ namespace FIX.Common.Tests
         public void AppStatisticsLoggerWritesRowsUntilStopped()
         {
             string path = TestFiles.NewPath("stats.log");
-            AppStatisticsLogger logger = new AppStatisticsLogger(path, 20, new[] { "orders" });
+            AppStatisticsLogger logger = new AppStatisticsLogger(path, 20, new[] { "orders", "fills" });
             logger.Start();
-            string text = TestFiles.WaitFor(path, ",\n");
+            SpinWait.SpinUntil(() => TestFiles.Read(path).Split('\n').Length > 3, 10000);
+            string text = TestFiles.Read(path);
             logger.Stop();
             Thread thread = (Thread)typeof(AppStatisticsLogger).GetField("m_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logger);
             Assert.True(thread.Join(10000));
             string[] lines = text.Split('\n');
-            Assert.Equal("Private Bytes, CPU Usage, No.Of Threads, NP Pool, % Time In GC, orders", lines[1]);
-            Assert.Equal(7, lines[2].Split(',').Length);
+            Assert.Equal("Private Bytes, CPU Usage, No.Of Threads, NP Pool, % Time In GC, orders,fills,", lines[1]);
+            Assert.Equal(lines[1].Split(',').Length, lines[2].Split(',').Length);
             Assert.EndsWith(",", lines[2]);
         }
     }

@@ -83,10 +83,9 @@ namespace FIX.Common.Tests
             Thread thread = factory.GetNewThread(() => { running.Set(); Thread.Sleep(Timeout.Infinite); }, "worker");
             Assert.StartsWith("worker_", thread.Name);
             Assert.True(thread.IsBackground);
+            Assert.Equal("Thread0: " + thread.Name + "_Background, Unstarted", Assert.Single(factory.GetThreadDetails()));
             thread.Start();
             Assert.True(running.Wait(10000));
-            string details = Assert.Single(factory.GetThreadDetails());
-            Assert.StartsWith("Thread0: " + thread.Name + "_", details);
 
             factory.FreeThread(thread);
             Assert.True(thread.Join(10000));

@@ -142,16 +142,19 @@ namespace FIX.Common.Tests
         [Fact]
         public void FixedDictStoreAddsUntilFull()
         {
-            FixedDictStore store = new FixedDictStore("fd", typeof(Item), 2);
+            FixedDictStore store = new FixedDictStore("fd", typeof(Item), 3);
+            store.add(new Item("A"));
+            store.add(new Item("B"));
             Item a = new Item("A");
             store.add(a);
-            store.add(new Item("B"));
             Assert.Same(a, store.Get(new Item("A")));
-            Assert.Equal("Cannot Add", Assert.Throws<Exception>(() => store.add(new Item("C"))).Message);
+            store.add(new Item("C"));
+            store.add(new Item("C"));
+            Assert.Equal("Cannot Add", Assert.Throws<Exception>(() => store.add(new Item("D"))).Message);
             store.Remove(new Item("A"));
             Assert.Null(store.Get(new Item("A")));
-            store.add(new Item("C"));
-            Assert.NotNull(store.Get(new Item("C")));
+            store.add(new Item("D"));
+            Assert.NotNull(store.Get(new Item("D")));
         }
 
         [Fact]
