@@ -2,11 +2,13 @@
  * Stand-in for Microsoft SQL Server, which this machine lacks. It listens on 127.0.0.1 at the port
  * given on its command line and speaks as much TDS 7.4 as the SqlClient of FIX.Common's DBAccessor
  * uses: PRELOGIN without encryption, LOGIN7, SQL batches, RPC requests for sp_executesql and for
- * named procedures, result sets, return status, errors and the browse-mode key information that
- * SqlCommandBuilder asks for. Every statement goes to a MariaDB server through MySqlConnector: the
- * login's user, password and database open the MariaDB connection. Only what MariaDB would not take
- * from SQL Server's client is changed: bracketed names, calling a procedure by name, and the
- * client's SET FMTONLY / SET NO_BROWSETABLE options, which this server keeps itself.
+ * named procedures, result sets, return status, output parameters of named procedures, errors and
+ * the browse-mode key information that SqlCommandBuilder asks for. Every statement goes to a MariaDB
+ * server through MySqlConnector: the login's user, password and database open the MariaDB
+ * connection. Only what MariaDB would not take from SQL Server's client is changed: bracketed names,
+ * calling a procedure by name (its output parameters pass through MariaDB session variables), and
+ * the client's SET FMTONLY / SET NO_BROWSETABLE options, which this server keeps itself. A statement
+ * that fails, in MariaDB or while its rows are read, gives its client an error; the server goes on.
  *
  * Usage: SqlServer <port> [<MariaDB host>:<MariaDB port>]   (MariaDB defaults to 127.0.0.1:3306)
  */

@@ -216,6 +216,8 @@ namespace SqlServerStandIn
             builder.Password = Encoding.Unicode.GetString(password);
             builder.Database = database;
             builder.Pooling = false;
+            // Output parameters of procedures pass through session variables (see RunRpc).
+            builder.AllowUserVariables = true;
             try
             {
                 m_Connection = new MySqlConnection(builder.ConnectionString);
@@ -276,12 +278,17 @@ namespace SqlServerStandIn
             reader.UInt16();
 
             List<KeyValuePair<string, object>> parameters = new List<KeyValuePair<string, object>>();
+            // The client's output parameters: those whose status has fByRefValue (0x01).
+            List<int> outputs = new List<int>();
             try
             {
                 while (reader.Position < message.Length && message[reader.Position] != 0xFF)
                 {
                     string name = reader.Unicode(reader.Byte());
-                    reader.Byte();
+                    if ((reader.Byte() & 0x01) != 0)
+                    {
+                        outputs.Add(parameters.Count);
+                    }
                     parameters.Add(new KeyValuePair<string, object>(name, reader.Value()));
                 }
             }
@@ -315,21 +322,39 @@ namespace SqlServerStandIn
                 procedure = procedure.Substring(4);
             }
             List<string> arguments = new List<string>();
+            // An OUT or INOUT argument is the session variable @fix_out_N, set from the input value
+            // first; after the call it is read back as a local variable of the argument's declared
+            // type, and its value goes to the client under the client's parameter name.
+            StringBuilder setUp = new StringBuilder();
+            StringBuilder readBack = new StringBuilder("BEGIN NOT ATOMIC ");
+            List<string> locals = new List<string>();
+            List<int> returned = new List<int>();
             try
             {
-                List<string> declared = ProcedureParameters(procedure);
+                List<KeyValuePair<string, string>> declared = ProcedureParameters(procedure);
                 foreach (KeyValuePair<string, object> parameter in parameters)
                 {
-                    if (declared.FindIndex(d => string.Equals("@" + d, parameter.Key, StringComparison.OrdinalIgnoreCase)) < 0)
+                    if (declared.FindIndex(d => string.Equals("@" + d.Key, parameter.Key, StringComparison.OrdinalIgnoreCase)) < 0)
                     {
                         throw new ArgumentException(parameter.Key + " is not a parameter for procedure " + procedure + ".");
                     }
                 }
-                foreach (string name in declared)
+                foreach (KeyValuePair<string, string> argument in declared)
                 {
+                    string name = argument.Key;
                     int index = parameters.FindIndex(p => string.Equals(p.Key, "@" + name, StringComparison.OrdinalIgnoreCase));
-                    arguments.Add("@" + name);
                     values.Add(new MySqlParameter("@" + name, index < 0 ? DBNull.Value : parameters[index].Value));
+                    if (!outputs.Contains(index))
+                    {
+                        arguments.Add("@" + name);
+                        continue;
+                    }
+                    string variable = "@fix_out_" + returned.Count;
+                    setUp.Append("SET " + variable + " = @" + name + "; ");
+                    readBack.Append("DECLARE v" + returned.Count + " " + argument.Value + " DEFAULT " + variable + "; ");
+                    locals.Add("v" + returned.Count);
+                    arguments.Add(variable);
+                    returned.Add(index);
                 }
             }
             catch (Exception e)
@@ -338,28 +363,49 @@ namespace SqlServerStandIn
                 output.Done(DoneProcToken, DoneError, 0, 0);
                 return;
             }
-            Execute("CALL `" + procedure + "`(" + string.Join(", ", arguments) + ")", values, true, true, output);
+            readBack.Append("SELECT " + string.Join(", ", locals) + "; END");
+            Execute(setUp + "CALL `" + procedure + "`(" + string.Join(", ", arguments) + ")", values, true, true, output,
+                returned.Count == 0 ? null : w => ReturnValues(readBack.ToString(), returned, parameters, w));
         }
 
-        List<string> ProcedureParameters(string procedure)
+        /// <summary>The procedure's parameters in order, each with its declared type.</summary>
+        List<KeyValuePair<string, string>> ProcedureParameters(string procedure)
         {
-            List<string> names = new List<string>();
+            List<KeyValuePair<string, string>> declared = new List<KeyValuePair<string, string>>();
             using (MySqlCommand command = new MySqlCommand(
-                "SELECT PARAMETER_NAME FROM information_schema.PARAMETERS WHERE SPECIFIC_SCHEMA = DATABASE() AND SPECIFIC_NAME = @name AND ORDINAL_POSITION > 0 ORDER BY ORDINAL_POSITION", m_Connection))
+                "SELECT PARAMETER_NAME, DTD_IDENTIFIER FROM information_schema.PARAMETERS WHERE SPECIFIC_SCHEMA = DATABASE() AND SPECIFIC_NAME = @name AND ORDINAL_POSITION > 0 ORDER BY ORDINAL_POSITION", m_Connection))
             {
                 command.Parameters.AddWithValue("@name", procedure);
                 using (MySqlDataReader reader = command.ExecuteReader())
                 {
                     while (reader.Read())
                     {
-                        names.Add(reader.GetString(0));
+                        declared.Add(new KeyValuePair<string, string>(reader.GetString(0), reader.GetString(1)));
                     }
                 }
             }
-            return names;
+            return declared;
         }
 
-        void Execute(string text, List<MySqlParameter> parameters, bool rpc, bool procedure, TokenWriter output)
+        void ReturnValues(string readBack, List<int> returned, List<KeyValuePair<string, object>> parameters, TokenWriter output)
+        {
+            using (MySqlCommand command = new MySqlCommand(readBack, m_Connection))
+            using (MySqlDataReader reader = command.ExecuteReader())
+            {
+                reader.Read();
+                System.Collections.ObjectModel.ReadOnlyCollection<System.Data.Common.DbColumn> schema = reader.GetColumnSchema();
+                for (int i = 0; i < returned.Count; i++)
+                {
+                    output.ReturnValue((ushort)returned[i], parameters[returned[i]].Key, new TdsColumn(schema[i]), reader.IsDBNull(i) ? null : reader.GetValue(i));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs text and writes its results, or the error that ends it; for a procedure, returnValues
+        /// writes the output parameters after its return status.
+        /// </summary>
+        void Execute(string text, List<MySqlParameter> parameters, bool rpc, bool procedure, TokenWriter output, Action<TokenWriter> returnValues = null)
         {
             Match option;
             while ((option = SessionOption.Match(text)).Success)
@@ -377,6 +423,7 @@ namespace SqlServerStandIn
             byte doneToken = rpc ? DoneInProcToken : DoneToken;
             int recordsAffected = -1;
             ushort error = 0;
+            TokenWriter outputValues = new TokenWriter();
             try
             {
                 if (text.Trim().Length > 0)
@@ -398,11 +445,16 @@ namespace SqlServerStandIn
                             recordsAffected = reader.RecordsAffected;
                         }
                     }
+                    if (returnValues != null)
+                    {
+                        returnValues(outputValues);
+                    }
                 }
             }
-            catch (MySqlException e)
+            catch (Exception e)
             {
-                output.Error(e.Number, 16, e.Message);
+                // A value MySqlConnector cannot read, such as a zero date, fails this statement alone.
+                output.Error(e is MySqlException ? ((MySqlException)e).Number : 50000, 16, e.Message);
                 error = DoneError;
             }
             foreach (Match match in trailing)
@@ -419,6 +471,10 @@ namespace SqlServerStandIn
                 if (procedure)
                 {
                     output.ReturnStatus(error == 0 ? 0 : -6);
+                    if (error == 0)
+                    {
+                        output.Bytes(outputValues.ToArray());
+                    }
                 }
                 output.Done(DoneProcToken, error, 0, 0);
             }
@@ -507,11 +563,14 @@ namespace SqlServerStandIn
                 {
                     continue;
                 }
-                output.Byte(0xD1);
+                // A row goes out whole, so a value that cannot be read leaves no half row before the error.
+                TokenWriter row = new TokenWriter();
+                row.Byte(0xD1);
                 for (int i = 0; i < columns.Length; i++)
                 {
-                    columns[i].WriteValue(output, reader.IsDBNull(i) ? null : reader.GetValue(i));
+                    columns[i].WriteValue(row, reader.IsDBNull(i) ? null : reader.GetValue(i));
                 }
+                output.Bytes(row.ToArray());
                 rows++;
             }
             return rows;

@@ -99,6 +99,19 @@ namespace SqlServerStandIn
             Int32(status);
         }
 
+        /// <summary>The value of an output parameter of a procedure (RETURNVALUE, MS-TDS 2.2.7.18).</summary>
+        public void ReturnValue(ushort ordinal, string name, TdsColumn column, object value)
+        {
+            Byte(0xAC);
+            UInt16(ordinal);
+            BVarChar(name);
+            Byte(0x01);
+            UInt32(0);
+            UInt16(column.Flags);
+            column.WriteTypeInfo(this);
+            column.WriteValue(this, value);
+        }
+
         public void Done(byte token, ushort status, ushort command, long rowCount)
         {
             Byte(token);

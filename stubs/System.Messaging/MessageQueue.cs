@@ -5,8 +5,8 @@
  * FIX_MSMQ_ROOT (by default "msmq" in the temporary folder), and a message is a file in it, so
  * processes on this machine share a queue. The host part of a queue path (".", a machine name or a
  * FormatName with an address) is dropped, so nothing is ever sent to another machine. Messages come
- * out highest priority first, then first in, first out. There are no access lists: a queue's
- * permissions are its folder's.
+ * out highest priority first, then first in, first out, each to one receiver alone. There are no
+ * access lists: a queue's permissions are its folder's.
  */
 using System.Diagnostics;
 using System.IO;
@@ -253,18 +253,30 @@ namespace System.Messaging
             {
                 foreach (string file in MessageFiles())
                 {
-                    string taken = file + "." + s_ProcessId + "." + Thread.CurrentThread.ManagedThreadId + ".taken";
+                    // Creating the claim file with CreateNew succeeds for one reader alone, across
+                    // threads and processes; the others go on to the next message.
+                    string claim = file + ".claim";
                     try
                     {
-                        File.Move(file, taken);
+                        new FileStream(claim, FileMode.CreateNew).Dispose();
                     }
                     catch (IOException)
                     {
                         continue;
                     }
-                    Message message = ReadMessage(taken);
-                    File.Delete(taken);
-                    return message;
+                    try
+                    {
+                        return ReadMessage(file);
+                    }
+                    catch (FileNotFoundException)
+                    {
+                        // Received by a reader whose claim was already gone.
+                    }
+                    finally
+                    {
+                        File.Delete(file);
+                        File.Delete(claim);
+                    }
                 }
                 Thread.Sleep(PollMilliseconds);
             }

@@ -20,9 +20,11 @@ namespace FIX.Common.Tests
                 db.ExecuteNonQuery("DROP TABLE IF EXISTS fix_orders", null);
                 db.ExecuteNonQuery("DROP PROCEDURE IF EXISTS fix_orders_by_side", null);
                 db.ExecuteNonQuery("DROP PROCEDURE IF EXISTS fix_fill_order", null);
+                db.ExecuteNonQuery("DROP PROCEDURE IF EXISTS fix_order_fill", null);
                 db.ExecuteNonQuery("CREATE TABLE fix_orders (id INT PRIMARY KEY, side VARCHAR(4) NOT NULL, qty INT NOT NULL, price DECIMAL(10,2) NULL, note NVARCHAR(20) NULL)", null);
                 db.ExecuteNonQuery("CREATE PROCEDURE fix_orders_by_side(IN side_wanted VARCHAR(4), IN min_qty INT) SELECT id, qty, price FROM fix_orders WHERE side = side_wanted AND qty >= min_qty ORDER BY id", null);
                 db.ExecuteNonQuery("CREATE PROCEDURE fix_fill_order(IN order_id INT) UPDATE fix_orders SET qty = 0 WHERE id = order_id", null);
+                db.ExecuteNonQuery("CREATE PROCEDURE fix_order_fill(IN order_id INT, INOUT filled INT, OUT paid DECIMAL(10,2)) SELECT LEAST(qty, filled), price INTO filled, paid FROM fix_orders WHERE id = order_id", null);
                 db.CloseConnection();
             }
         }
@@ -99,6 +101,21 @@ namespace FIX.Common.Tests
             db.CloseConnection();
         }
 
+        [Fact]
+        public void ProceduresGiveBackOutputParameters()
+        {
+            DBAccessor db = Connect();
+            Insert(db, 401, "BUY", 30, 12.5m);
+            SqlCommand fill = new SqlCommand("fix_order_fill") { CommandType = CommandType.StoredProcedure };
+            fill.Parameters.AddWithValue("@order_id", 401);
+            SqlParameter filled = fill.Parameters.Add(new SqlParameter("@filled", SqlDbType.Int) { Direction = ParameterDirection.InputOutput, Value = 50 });
+            SqlParameter paid = fill.Parameters.Add(new SqlParameter("@paid", SqlDbType.Decimal) { Direction = ParameterDirection.Output, Precision = 10, Scale = 2 });
+            db.ExecuteProcedure(fill);
+            Assert.Equal(30, filled.Value);
+            Assert.Equal(12.50m, paid.Value);
+            db.CloseConnection();
+        }
+
         static System.Collections.Generic.List<int> Ids(DataTable table)
         {
             System.Collections.Generic.List<int> ids = new System.Collections.Generic.List<int>();
@@ -136,6 +153,10 @@ namespace FIX.Common.Tests
             Assert.Equal("DBExecuteProc : Invalid Parameter !", db.GetLastError);
             Assert.Throws<Exception>(() => db.ExecuteProcedure("fix_orders_by_side", new SqlParameter[] { null }));
             Assert.Throws<SqlException>(() => db.ExecuteProcedure("no_such_procedure", null));
+            Assert.Throws<DBException>(() => db.ExecuteQuery("SELECT CAST('0000-00-00 00:00:00' AS DATETIME)", null));
+            db.CloseConnection();
+            db = Connect();
+            Assert.Equal(1L, Convert.ToInt64(db.ExecuteScalarQuery("SELECT 1", null)));
             db.CloseConnection();
         }
     }

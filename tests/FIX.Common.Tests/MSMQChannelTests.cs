@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Messaging;
 using Xunit;
 
@@ -70,6 +71,34 @@ namespace FIX.Common.Tests
             listener.Free();
             sender.Execute(MSMQ_ACTION.DELETE);
             sender.Free();
+        }
+
+        [Fact]
+        public void CompetingListenersReceiveEachMessageOnce()
+        {
+            string path = NewQueuePath();
+            MSMQChannel sender = new MSMQChannel(new MSMQChannelKey(path));
+            sender.Execute(MSMQ_ACTION.CREATE);
+            ConcurrentBag<int> received = new ConcurrentBag<int>();
+            MSMQChannel[] listeners = new MSMQChannel[3];
+            for (int i = 0; i < listeners.Length; i++)
+            {
+                listeners[i] = new MSMQChannel(new MSMQChannelKey(path));
+                listeners[i].OnDataReceived += data => received.Add(BitConverter.ToInt32(data, 0));
+                listeners[i].StartListening();
+            }
+            for (int i = 0; i < 300; i++)
+            {
+                sender.Send(BitConverter.GetBytes(i));
+            }
+            System.Threading.SpinWait.SpinUntil(() => received.Count >= 300 && sender.Count == 0, 20000);
+            System.Threading.Thread.Sleep(200);
+            foreach (MSMQChannel listener in listeners)
+            {
+                listener.Free();
+            }
+            sender.Execute(MSMQ_ACTION.DELETE);
+            Assert.Equal(Enumerable.Range(0, 300), received.OrderBy(i => i));
         }
 
         [Fact]
