@@ -65,8 +65,7 @@ namespace FIX.Common
             catch (Exception e)
             {
                 Console.WriteLine("Error in generating password string" + e.Message);
-                sResultPassword = "";
-                iPasswordLenght = 0;
+                throw;
             }
         }
 
@@ -124,8 +123,7 @@ namespace FIX.Common
             catch (Exception e)
             {
                 Console.WriteLine("Error in generating password string" + e.Message);
-                sResultPassword = "";
-                iPasswordLenght = 0;
+                throw;
             }
         }
     }

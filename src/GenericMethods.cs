@@ -270,9 +270,15 @@ namespace FIX.Common
                 int rawsize = Marshal.SizeOf(o);
                 Byte[] dataByteArray = new byte[rawsize];
                 IntPtr buffer = Marshal.AllocCoTaskMem(rawsize);
-                Marshal.StructureToPtr(o, buffer, true);
-                Marshal.Copy(buffer, dataByteArray, 0, rawsize);
-                Marshal.FreeCoTaskMem(buffer);
+                try
+                {
+                    Marshal.StructureToPtr(o, buffer, false);
+                    Marshal.Copy(buffer, dataByteArray, 0, rawsize);
+                }
+                finally
+                {
+                    Marshal.FreeCoTaskMem(buffer);
+                }
                 return dataByteArray;
             }
             catch (Exception)
@@ -294,9 +300,12 @@ namespace FIX.Common
 
             o = Activator.CreateInstance(type,true);
 
-            int rawsize = Math.Min(Marshal.SizeOf(o), byteArray.Length);
+            int size = Marshal.SizeOf(o);
+            int rawsize = Math.Min(size, byteArray.Length);
 
-            IntPtr ptr = Marshal.AllocCoTaskMem(rawsize);
+            // The whole structure is allocated and zeroed, so fields past a short array read 0.
+            IntPtr ptr = Marshal.AllocCoTaskMem(size);
+            Marshal.Copy(new byte[size], 0, ptr, size);
             Marshal.Copy(byteArray, 0, ptr, rawsize);
             o = Marshal.PtrToStructure(ptr, type);
 

@@ -64,9 +64,9 @@ namespace FIX.Common
         {
             if (nMultiplier > 0)
             {
-                short nRemainder = Math.Abs((short)(nValue % nMultiplier));
-                if (nRemainder > nMultiplier / 2)
-                    nValue = nValue + (nMultiplier - nRemainder);
+                short nRemainder = (short)(nValue % nMultiplier);
+                if (Math.Abs(nRemainder) > nMultiplier / 2)
+                    nValue = nValue + (Math.Sign(nRemainder) * nMultiplier - nRemainder);
                 else
                     nValue = nValue - nRemainder;
             }
@@ -221,7 +221,7 @@ namespace FIX.Common
             StructByte = new byte[iLen];
 
             IntPtr ptr = Marshal.AllocCoTaskMem(iLen);
-            Marshal.StructureToPtr(structure, ptr, true);
+            Marshal.StructureToPtr(structure, ptr, false);
             Marshal.Copy(ptr, StructByte, 0, iLen);
             Marshal.FreeCoTaskMem(ptr);
             return StructByte;
@@ -232,7 +232,7 @@ namespace FIX.Common
             int iLen = Marshal.SizeOf(structure);
             byte[] StructByte = new byte[iLen];
             IntPtr ptr = Marshal.AllocCoTaskMem(iLen);
-            Marshal.StructureToPtr(structure, ptr, true);
+            Marshal.StructureToPtr(structure, ptr, false);
             Marshal.Copy(ptr, StructByte, 0, iLen);
             Marshal.FreeCoTaskMem(ptr);
             return StructByte;
@@ -242,7 +242,7 @@ namespace FIX.Common
         {
             int iLen = Marshal.SizeOf(structure);
             IntPtr ptr = Marshal.AllocCoTaskMem(iLen);
-            Marshal.StructureToPtr(structure, ptr, true);
+            Marshal.StructureToPtr(structure, ptr, false);
             Marshal.Copy(ptr, buffer, offset, iLen);            
             Marshal.FreeCoTaskMem(ptr);
             return iLen;
@@ -256,7 +256,7 @@ namespace FIX.Common
             StructByte = new byte[iLen];
 
             IntPtr ptr = Marshal.AllocCoTaskMem(iLen);
-            Marshal.StructureToPtr(structure, ptr, true);
+            Marshal.StructureToPtr(structure, ptr, false);
             Marshal.Copy(ptr, StructByte, 0, iLen);
 
             Buffer.BlockCopy(StructByte, 0, StructByteTemp, 0, Length);
@@ -271,6 +271,7 @@ namespace FIX.Common
         {
             int nBytes = Marshal.SizeOf(structType);
             IntPtr retPtr = Marshal.AllocCoTaskMem(nBytes);
+            Marshal.Copy(new byte[nBytes], 0, retPtr, nBytes);
             Marshal.Copy(byteArray, 0, retPtr, Math.Min(byteArray.Length, nBytes));
 
             object retStruct = Marshal.PtrToStructure(retPtr, structType);
@@ -283,6 +284,7 @@ namespace FIX.Common
         {
             int nBytes = Marshal.SizeOf(structType);
             IntPtr retPtr = Marshal.AllocCoTaskMem(nBytes);
+            Marshal.Copy(new byte[nBytes], 0, retPtr, nBytes);
             Marshal.Copy(byteArray, 0, retPtr, Math.Min(byteArray.Length, nBytes));
 
             Marshal.PtrToStructure(retPtr, obj);
@@ -400,10 +402,16 @@ namespace FIX.Common
             // Create the instance and StreamWrite
             StreamWriter file = new StreamWriter(filepath, false, System.Text.Encoding.ASCII);
             XmlSerializer serializer = new XmlSerializer(typeof(ArrayList));
-            // Serialize the ArrayList
-            serializer.Serialize(file, list);
-            // clean up
-            file.Close();
+            try
+            {
+                // Serialize the ArrayList
+                serializer.Serialize(file, list);
+            }
+            finally
+            {
+                // clean up
+                file.Close();
+            }
         }
 
         public static ArrayList DeSerializeArrayList(string filepath)
@@ -427,9 +435,17 @@ namespace FIX.Common
 
         #region Unique Id's
 
+        static private int m_iLastUniqueID = 0;
+        static private object m_LockUniqueID = new object();
+
+        // The seconds of the current time, or one past the last ID where that is not later.
         public static string GetUniqueID()
         {
-            return "M" + GetTimeInSeconds (DateTime.Now);
+            lock (m_LockUniqueID)
+            {
+                m_iLastUniqueID = Math.Max(m_iLastUniqueID + 1, GetTimeInSeconds (DateTime.Now));
+                return "M" + m_iLastUniqueID;
+            }
         }
         #endregion
 

@@ -175,7 +175,7 @@ namespace FIX.Common
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			return IgnoreStatus.GetHashCode();
 		}
 
 

@@ -10,6 +10,8 @@ public static class StringEnum
 
         // Get fieldinfo for this type
         FieldInfo fieldInfo = type.GetField(value.ToString());
+        if (fieldInfo == null)
+            return null;
 
         // Get the stringvalue attributes
         StringValueAttribute[] attribs = fieldInfo.GetCustomAttributes(typeof(StringValueAttribute), false) as StringValueAttribute[];

@@ -20,6 +20,14 @@ namespace FIX.Common.Tests
         }
 
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        public struct Named
+        {
+            public int Id;
+            [MarshalAs(UnmanagedType.LPStr)]
+            public string Name;
+        }
+
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public class HeaderClass
         {
             public short Code;
@@ -106,6 +114,21 @@ namespace FIX.Common.Tests
             Assert.Null(GenericMethods.ObjectToBytes(new object()));
             Assert.Equal(header, (Header)GenericMethods.BytesToObject(bytes, typeof(Header)));
             Assert.Equal(header, (Header)GenericMethods.RawDataToObject(ref bytes, typeof(Header)));
+
+            // A short array fills the leading fields; the rest read as zero.
+            foreach (Header partial in new[] { (Header)GenericMethods.BytesToObject(new byte[] { 1, 0 }, typeof(Header)), (Header)Methods.BytesToStruct(new byte[] { 1, 0 }, typeof(Header)) })
+            {
+                Assert.Equal(1, partial.Code);
+                Assert.Equal(0, partial.Length);
+                Assert.Equal("", partial.Symbol);
+            }
+
+            // A structure holding a reference is written into fresh memory with nothing freed.
+            for (int i = 0; i < 200; i++)
+            {
+                Assert.Equal(i, BitConverter.ToInt32(Methods.StructToBytes(new Named { Id = i, Name = "n" + i }), 0));
+                Assert.Equal(i, BitConverter.ToInt32(GenericMethods.ObjectToBytes(new Named { Id = i, Name = "n" + i }), 0));
+            }
         }
 
         [Fact]
@@ -125,6 +148,7 @@ namespace FIX.Common.Tests
             Assert.Equal("05-MAR-2024", Methods.FormatDate("dd-MMM-yyyy", moment, true));
             Assert.Equal("05-Mar-2024", Methods.FormatDate("dd-MMM-yyyy", seconds, false));
             Assert.StartsWith("M", Methods.GetUniqueID());
+            Assert.NotEqual(Methods.GetUniqueID(), Methods.GetUniqueID());
             double before = Methods.GetElapsedNanosecs();
             Assert.True(before > 0);
             System.Threading.Thread.Sleep(5);
@@ -221,12 +245,9 @@ namespace FIX.Common.Tests
             Assert.Equal(other.Length, length);
             Assert.NotEqual(first, other);
 
-            cryption.Encryption("secret", "", "SHORT", out first, out length);
-            Assert.Equal("", first);
-            Assert.Equal(0, length);
-            cryption.Encryption1("secret", "", "SHORT", out first, out length);
-            Assert.Equal("", first);
-            Assert.Equal(0, length);
+            Assert.Throws<System.Security.Cryptography.CryptographicException>(() => cryption.Encryption("secret", "", "SHORT", out first, out length));
+            Assert.Throws<System.Security.Cryptography.CryptographicException>(() => cryption.Encryption1("secret", "", "SHORT", out first, out length));
+            Assert.Throws<System.Security.Cryptography.CryptographicException>(() => cryption.Encryption("longsecret", "", "KEY12345", out first, out length));
         }
 
         enum Side
