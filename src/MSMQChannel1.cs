@@ -45,14 +45,13 @@ namespace FIX.Common
         private MSMQChannelKey m_MSMQChannelKey;
         private IMessageFormatter m_IMessageFormatter = new BinaryMessageFormatter();
         private Object m_LockObject = new Object();
-        IOperationResult Result = new OperationResult(true);
         int length;
         private int m_ReadSleepTime = 10;
         private int m_NoDataSleepTime = 20;
 
         public MSMQChannel(MSMQChannelKey key, bool flagCreate)
         {
-            IsLocal = false;
+            IsLocal = flagCreate;
             MSMQMain(key);
         }
         public MSMQChannel(MSMQChannelKey key)
@@ -313,11 +312,15 @@ namespace FIX.Common
             }
             try
             {
-                MessageQueue message_queue = MessageQueue.Create(m_QueuePath);
-                message_queue.SetPermissions("EveryOne", MessageQueueAccessRights.FullControl, AccessControlEntryType.Allow);
-                message_queue.SetPermissions("ANONYMOUS LOGON", MessageQueueAccessRights.FullControl, AccessControlEntryType.Allow);
-                message_queue.Purge();
-                message_queue.Close();
+                using (MessageQueue message_queue = MessageQueue.Create(m_QueuePath))
+                {
+                    // Others may send, peek, receive and purge; deleting the queue and changing its
+                    // permissions stay with its owner, and anonymous callers may only send.
+                    message_queue.SetPermissions("EveryOne", MessageQueueAccessRights.GenericRead | MessageQueueAccessRights.GenericWrite, AccessControlEntryType.Allow);
+                    message_queue.SetPermissions("ANONYMOUS LOGON", MessageQueueAccessRights.WriteMessage, AccessControlEntryType.Allow);
+                    message_queue.Purge();
+                    message_queue.Close();
+                }
                 return true;
             }
             catch (MessageQueueException ex)
@@ -396,6 +399,7 @@ namespace FIX.Common
 
         public IOperationResult Send(byte[] rawdata)
         {
+            IOperationResult Result = new OperationResult(true);
             try
             {
                 System.Messaging.Message message = new System.Messaging.Message();
@@ -423,6 +427,7 @@ namespace FIX.Common
         }
 	    public IOperationResult Send(byte[] rawdata,string PacketLabel)
         {
+            IOperationResult Result = new OperationResult(true);
             try
             {
                 System.Messaging.Message message = new System.Messaging.Message();
@@ -552,10 +557,11 @@ namespace FIX.Common
             while (true)
             {
                 byte[] data = Read();
-                if (data != null)
+                MessageQueueDataReceived onDataReceived = OnDataReceived;
+                if (data != null && onDataReceived != null)
                 {
 
-                    OnDataReceived(data);
+                    onDataReceived(data);
 
                 }
             }

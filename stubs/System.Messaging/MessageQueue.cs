@@ -29,7 +29,9 @@ namespace System.Messaging
     [Flags]
     public enum MessageQueueAccessRights
     {
-        FullControl = 983103
+        WriteMessage = 4,
+        GenericWrite = 131108,
+        GenericRead = 131115
     }
 
     public enum AccessControlEntryType
