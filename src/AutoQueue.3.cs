@@ -115,16 +115,19 @@ namespace FIX.Common
 
             // For an existing name the two use-count arguments are ignored, and the queue created
             // first is returned unchanged.
-            if (queueHolder.Contains(mkey))
+            lock (queueHolder)
             {
-                Console.WriteLine("The Queue is fetched more than once.");
-                return (AutoQueue)queueHolder[mkey];
-            }
-            else
-            {
-                AutoQueue aq = AutoQueue.NewAutoQueue(name, eQueueUseCount, eThreadUseCount);
-                queueHolder.Add(mkey, aq);
-                return (AutoQueue)queueHolder[mkey];
+                if (queueHolder.Contains(mkey))
+                {
+                    Console.WriteLine("The Queue is fetched more than once.");
+                    return (AutoQueue)queueHolder[mkey];
+                }
+                else
+                {
+                    AutoQueue aq = AutoQueue.NewAutoQueue(name, eQueueUseCount, eThreadUseCount);
+                    queueHolder.Add(mkey, aq);
+                    return (AutoQueue)queueHolder[mkey];
+                }
             }
         }
 

@@ -15,8 +15,10 @@ namespace FIX.Common
         private System.Collections.Queue m_PriorityQueue = null;
         private System.Collections.Queue m_NormalQueue = null;
 		private System.Threading.ManualResetEventSlim m_QueueAutoResetNormal = new ManualResetEventSlim(false);
+		private System.Threading.ManualResetEventSlim m_QueueAutoResetPriority = new ManualResetEventSlim(false);
 
 		private Thread m_ThreadNormal = null;
+		private Thread m_ThreadPriority = null;
 		private ThreadUseCount m_ThreadUseCount = ThreadUseCount.One;
 		private QueueUseCount m_QueueUseCount = QueueUseCount.One;	
 		private CustomLock Lock = new CustomLock();
@@ -186,10 +188,12 @@ namespace FIX.Common
             else
             {
                 m_QueueAutoResetNormal.Reset();
+                m_QueueAutoResetPriority.Reset();
             }
 			Clean();
 			m_DataFlowEvent = null;
 			ThreadFactory.Instance.FreeThread(m_ThreadNormal); 
+			ThreadFactory.Instance.FreeThread(m_ThreadPriority);
 		}
 
 		private void InitializeThread()
@@ -223,6 +227,8 @@ namespace FIX.Common
 				{
 					m_ThreadNormal.Priority = ThreadPriority.Normal;
 				}
+                ThreadStart ts2 = new ThreadStart(ProcessPriorityQueue);
+                m_ThreadPriority = ThreadFactory.Instance.GetNewThread(ts2, ("AQP" + m_Name));
 			}
 		}
 
@@ -253,6 +259,10 @@ namespace FIX.Common
 			else
 			{
 				StartNormalThread();
+				if(!m_ThreadPriority.IsAlive)
+				{
+					m_ThreadPriority.Start();
+				}
 			}
 		}
 		
@@ -415,6 +425,32 @@ namespace FIX.Common
 			}
 		}
 
+		private void ProcessPriorityQueue()
+		{
+			object tempProcessData;
+			while(true)
+			{
+				m_QueueAutoResetPriority.Wait();
+				m_QueueAutoResetPriority.Reset();
+				while(m_PriorityQueue.Count > 0)
+				{
+					try
+					{
+						tempProcessData = null;
+						lock(m_PriorityQueue)
+						{
+							tempProcessData = m_PriorityQueue.Dequeue();
+						}
+						m_DataFlowEvent(this, (PRIORITY.HIGH), tempProcessData);
+					}
+					catch(Exception ex) 
+					{ 
+						Console.WriteLine(OMSException.Format(ex)); 
+					}
+				}
+			}
+		}
+
 		public void Add(object obj, PRIORITY ePRIORITY)
 		{
 			if(obj == null)
@@ -423,11 +459,21 @@ namespace FIX.Common
 			}
 			try
 			{
-				lock(m_NormalQueue)
+				// HIGH goes to the priority queue where there is one. Only a second thread waits on
+				// the priority event; one thread for both queues waits on the normal one.
+				System.Collections.Queue queue = (ePRIORITY == PRIORITY.HIGH && m_PriorityQueue != null) ? m_PriorityQueue : m_NormalQueue;
+				lock(queue)
 				{
-					m_NormalQueue.Enqueue(obj);
+					queue.Enqueue(obj);
 				}
-				m_QueueAutoResetNormal.Set();
+				if(queue == m_PriorityQueue && m_ThreadUseCount == ThreadUseCount.Two)
+				{
+					m_QueueAutoResetPriority.Set();
+				}
+				else
+				{
+					m_QueueAutoResetNormal.Set();
+				}
 			}
 			catch(Exception obx) 
 			{  

@@ -1,7 +1,8 @@
 /*
  * Writes log lines to a file from a background queue. Callers enqueue strings or LogHolder
  * objects, and a single low-priority AutoQueue thread hands each one to Notify. Notify buffers the
- * lines in a TraceLog and flushes them in batches. Dispose stops the queue before the final flush.
+ * lines in a TraceLog and flushes them in batches. Dispose waits until the lines queued before it
+ * are buffered, then stops the queue before the final flush.
  */
 using System;
 using System.IO;
@@ -81,6 +82,12 @@ namespace FIX.Common
 
 		private bool Notify(Object sender, PRIORITY priority, Object toWrite)
 		{
+			// The marker Dispose queues after the last line: every line before it is buffered.
+			if (toWrite is System.Threading.ManualResetEventSlim)
+			{
+				((System.Threading.ManualResetEventSlim) toWrite).Set();
+				return true;
+			}
 			LogHolder logHolder = (LogHolder) toWrite;
 			TraceLogger.BufferLog(logHolder.ToString());
 			m_BufferCount++;
@@ -99,6 +106,12 @@ namespace FIX.Common
 		}
         public void Dispose()
         {
+            if (!LazyQueue.IsDisposed)
+            {
+                System.Threading.ManualResetEventSlim queuedLinesBuffered = new System.Threading.ManualResetEventSlim(false);
+                LazyQueue.Add(queuedLinesBuffered, PRIORITY.NORMAL);
+                queuedLinesBuffered.Wait();
+            }
             LazyQueue.FreeAutoQueue();
             LazyQueue.Clean();
             LazyQueue.Dispose();

@@ -64,6 +64,8 @@ namespace FIX.Common
                     Directory.CreateDirectory(directoryName);
                 }
                 FileStream fsLogFileName = new FileStream(LogFileName, FileMode.Append, FileAccess.Write, FileShare.Read);
+                if (m_TraceListener != null)
+                    m_TraceListener.Dispose();
                 m_TraceListener = new TextWriterTraceListener(fsLogFileName);
                 return true;
             }

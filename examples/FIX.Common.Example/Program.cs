@@ -33,8 +33,7 @@ namespace FIX.Common.Example
             File.Delete(logFile);
             LazyWriter log = new LazyWriter(logFile);
             log.Write(Methods.GetFormattedStringForLogging("orders sent: " + orders.Get().Length));
-            // The constructor writes a separator line; wait for the queued line after it.
-            SpinWait.SpinUntil(() => new FileInfo(logFile).Length > ("----------" + Environment.NewLine).Length, 5000);
+            // Dispose writes the queued line before it closes the log.
             log.Dispose();
             Console.WriteLine("Log " + logFile + ":");
             Console.Write(File.ReadAllText(logFile));

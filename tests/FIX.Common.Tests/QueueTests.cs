@@ -16,7 +16,8 @@ namespace FIX.Common.Tests
         {
             AutoQueue queue = AutoQueue.NewAutoQueue("AQ" + queues + threads, queues, threads);
             BlockingCollection<object> received = new BlockingCollection<object>();
-            queue.RegisterEvent += (sender, priority, obj) => { received.Add(obj); return true; };
+            BlockingCollection<object> urgent = new BlockingCollection<object>();
+            queue.RegisterEvent += (sender, priority, obj) => { (priority == PRIORITY.HIGH ? urgent : received).Add(obj); return true; };
             queue.Add("dropped", PRIORITY.NORMAL);
             queue.Add(null, PRIORITY.NORMAL);
             Assert.Equal(1, queue.TotalCount);
@@ -34,10 +35,15 @@ namespace FIX.Common.Tests
                 Assert.True(received.TryTake(out obj, 10000));
                 Assert.Equal(i, obj);
             }
+            // Two queues deliver HIGH from the priority queue; one queue takes it as any other.
+            queue.Add("first", PRIORITY.HIGH);
+            object first;
+            Assert.True((queues == AutoQueue.QueueUseCount.Two ? urgent : received).TryTake(out first, 10000));
+            Assert.Equal("first", first);
 
             queue.Dispose();
             Assert.True(queue.IsDisposed);
-            Assert.DoesNotContain(ThreadFactory.Instance.GetThreadDetails(), d => d.Contains("AQN" + queue.Name + "_"));
+            Assert.DoesNotContain(ThreadFactory.Instance.GetThreadDetails(), d => d.Contains(queue.Name + "_"));
             queue.Add("late", PRIORITY.NORMAL);
             object late;
             Assert.False(received.TryTake(out late, 300));
@@ -104,6 +110,15 @@ namespace FIX.Common.Tests
             writer.Dispose();
             Assert.Equal("----------\nfirst line\nsecond line\n", text.Replace("\r", ""));
             Assert.Throws<Exception>(() => new LazyWriter(" "));
+
+            path = TestFiles.NewPath("disposed.log");
+            writer = new LazyWriter(path);
+            for (int i = 0; i < 100; i++)
+            {
+                writer.Write("line " + i);
+            }
+            writer.Dispose();
+            Assert.EndsWith("line 98\nline 99\n", TestFiles.Read(path).Replace("\r", ""));
         }
 
         [Fact]
