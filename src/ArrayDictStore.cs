@@ -63,7 +63,7 @@ namespace FIX.Common
         public ArrayDictStore(string name, int capacity, Type type)
         {
             m_StoreItemList = new ArrayList(capacity);
-            StoreType = type;
+            StoreType = type.IsValueType ? typeof(object) : type;
         }
 
         public void Add(object key, object obj)

@@ -74,7 +74,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 			
 			SetName(name);
@@ -88,7 +88,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 			
 			SetName(name);

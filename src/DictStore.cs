@@ -30,7 +30,7 @@ namespace FIX.Common
             }
             else
             {
-                StoreType = type;
+                StoreType = type.IsValueType ? typeof(object) : type;
             }
             SetName(name);
             m_StoreItemList = new System.Collections.Specialized.ListDictionary();

@@ -31,8 +31,8 @@ namespace FIX.Common
 		/// </summary>
 		public String Name
 		{
-			// Reports Count(), which is the array length rather than the number of filled slots,
-			// so an empty store of capacity 4 reads "4 items".
+			// Reports Count(), the number of filled slots, so an empty store of capacity 4 reads
+			// "0 items".
 			get { return Count() + " items"; }
 		}
 		private void SetName(String name)
@@ -95,7 +95,7 @@ namespace FIX.Common
 		//CONSCIOUS DECISION TO MAKE IT ONLY COMPATIBLE WITH POSITIVE INTEGER
 		public FixedArrayDictStore(String name, int capacity, Type type)
 		{
-			StoreType = type;
+			StoreType = type.IsValueType ? typeof(object) : type;
 			m_StoreItemList = (Object[]) Array.CreateInstance(StoreType, capacity);
 			SetName(name);
 		}
@@ -113,8 +113,8 @@ namespace FIX.Common
 
 			bool found = false;
 			// The scan stops at a match, so freeSlotPos matters only when no key matched, and then
-			// it is the last null slot seen. Example: capacity 3 holding [A, null, null] ends with
-			// freeSlotPos 2, so a new item lands in slot 2, not slot 1.
+			// it is the first null slot seen. Example: capacity 3 holding [A, null, null] ends with
+			// freeSlotPos 1, so items stay in the order they were added.
 			int freeSlotPos = -1;
 
 			for (int i = 0; i < m_StoreItemList.Length; i++)
@@ -132,7 +132,7 @@ namespace FIX.Common
 						break;
 					}
 				}
-				else
+				else if (freeSlotPos == -1)
 				{
 					freeSlotPos = i;
 				}
@@ -187,7 +187,15 @@ namespace FIX.Common
 		
 		public int Count()
 		{
-			return m_StoreItemList.Length;
+			int count = 0;
+			foreach (Object item in m_StoreItemList)
+			{
+				if (item != null)
+				{
+					count++;
+				}
+			}
+			return count;
 		}
 
 		

@@ -7,7 +7,7 @@ namespace FIX.Common
         object[] m_StoreItemList;
         public FixedDictStore(string name, Type type, int size)
         {
-            m_StoreItemList = (object[])Array.CreateInstance(type, size);
+            m_StoreItemList = (object[])Array.CreateInstance(type.IsValueType ? typeof(object) : type, size);
         }
         
         public void add(ItemKeyComparer storeItem)

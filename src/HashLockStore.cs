@@ -123,7 +123,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 			SetName(name);
 			m_StoreItemList = new Hashtable();
@@ -137,7 +137,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 			SetName(name);
 			m_StoreItemList = new Hashtable(capacity);

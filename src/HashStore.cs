@@ -38,7 +38,7 @@ namespace FIX.Common
             }
             else
             {
-                StoreType = type;
+                StoreType = type.IsValueType ? typeof(object) : type;
             }
             SetName(name);
             m_StoreItemList = new Hashtable();
@@ -52,7 +52,7 @@ namespace FIX.Common
             }
             else
             {
-                StoreType = type;
+                StoreType = type.IsValueType ? typeof(object) : type;
             }
             SetName(name);
             m_StoreItemList = new Hashtable(capacity);

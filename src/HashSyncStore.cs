@@ -117,7 +117,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 
 			SetName(name);
@@ -136,7 +136,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 
 			SetName(name);

@@ -92,7 +92,7 @@ namespace FIX.Common
             if (type == null)
                 StoreType = typeof(Object);
             else
-                StoreType = type;
+                StoreType = type.IsValueType ? typeof(object) : type;
             SetName(name);
             m_StoreItemList = new HybridDictionary();
             rwlStore = new CustomRWLock();
@@ -103,7 +103,7 @@ namespace FIX.Common
             if (type == null)
                 StoreType = typeof(Object);
             else
-                StoreType = type;
+                StoreType = type.IsValueType ? typeof(object) : type;
             SetName(name);
             m_StoreItemList = new HybridDictionary(capacity);
             rwlStore = new CustomRWLock();

@@ -56,7 +56,7 @@ namespace FIX.Common
             }
             else
             {
-                StoreType = type;
+                StoreType = type.IsValueType ? typeof(object) : type;
             }
             SetName(name);
             m_StoreItemList = new System.Collections.ArrayList();
@@ -70,7 +70,7 @@ namespace FIX.Common
             }
             else
             {
-                StoreType = type;
+                StoreType = type.IsValueType ? typeof(object) : type;
             }
             SetName(name);
             m_StoreItemList = new System.Collections.ArrayList(capacity);

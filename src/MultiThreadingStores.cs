@@ -55,19 +55,18 @@ namespace FIX.Common
 		{
 			get
 			{
-				// An out-of-range index returns null instead of throwing.
-				if (index >= 0 && index < Count())
+				rwlStore.AcquireReaderLock(Timeout.Infinite);
+				try
 				{
-					rwlStore.AcquireReaderLock(Timeout.Infinite);
-					try
+					// An out-of-range index returns null instead of throwing.
+					if (index >= 0 && index < m_StoreItemList.Count)
 					{
 						return m_StoreItemList[index];
 					}
-					finally
-					{
-						rwlStore.ReleaseReaderLock();
-					}
-					
+				}
+				finally
+				{
+					rwlStore.ReleaseReaderLock();
 				}
 				return null;
 			}
@@ -125,7 +124,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 			SetName(name);
 			m_StoreItemList = new ArrayList();
@@ -145,7 +144,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 			SetName(name);
 			m_StoreItemList = new ArrayList(capacity);
@@ -668,7 +667,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 			
 			SetName(name);
@@ -682,7 +681,7 @@ namespace FIX.Common
 			}
 			else
 			{
-				StoreType = type;
+				StoreType = type.IsValueType ? typeof(object) : type;
 			}
 			
 			SetName(name);

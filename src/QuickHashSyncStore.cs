@@ -51,7 +51,7 @@ namespace FIX.Common
         public QuickHashSyncStore(string name, Type type, int quickListSize)
         {
             if (type == null) StoreType = typeof(Object);
-            else StoreType = type;
+            else StoreType = type.IsValueType ? typeof(object) : type;
             SetName(name);
             this.m_StoreItemList = new Hashtable();
 
@@ -188,7 +188,11 @@ namespace FIX.Common
                     obj = this.m_StoreItemList[key];
                     if (obj != null)
                     {
-                        AddInQuickList(key, obj);
+                        // Readers share the reader lock, so the quick list takes its own.
+                        lock (quickList)
+                        {
+                            AddInQuickList(key, obj);
+                        }
                     }
                 }
             }

@@ -41,7 +41,7 @@ namespace FIX.Common
             if (type == null)
                 this.StoreType = typeof(object);
             else
-                this.StoreType = type;
+                this.StoreType = type.IsValueType ? typeof(object) : type;
             SetName(name);
             m_StoreItemList = new System.Collections.ArrayList();
         }
@@ -51,7 +51,7 @@ namespace FIX.Common
             if (type == null)
                 this.StoreType = typeof(object);
             else
-                this.StoreType = type;
+                this.StoreType = type.IsValueType ? typeof(object) : type;
             SetName(name);
             m_StoreItemList = new System.Collections.ArrayList(capacity);
         }
@@ -90,9 +90,9 @@ namespace FIX.Common
 		{
 			get
 			{
-				if (index >= 0 && index < Count())
+				lock (m_StoreItemList)
 				{
-					lock (m_StoreItemList)
+					if (index >= 0 && index < m_StoreItemList.Count)
 					{
 						return m_StoreItemList[index];
 					}
@@ -319,7 +319,7 @@ namespace FIX.Common
             if (type == null)
                 this.StoreType = typeof(object);
             else
-                this.StoreType = type;
+                this.StoreType = type.IsValueType ? typeof(object) : type;
             SetName(name);
             m_StoreItemList = new System.Collections.Specialized.HybridDictionary();
         }
@@ -329,7 +329,7 @@ namespace FIX.Common
             if (type == null)
                 this.StoreType = typeof(object);
             else
-                this.StoreType = type;
+                this.StoreType = type.IsValueType ? typeof(object) : type;
             SetName(name);
             m_StoreItemList = new System.Collections.Specialized.HybridDictionary(capacity);
         }
@@ -478,7 +478,7 @@ namespace FIX.Common
             if (type == null)
                 this.StoreType = typeof(object);
             else
-                this.StoreType = type;
+                this.StoreType = type.IsValueType ? typeof(object) : type;
             SetName(name);
             m_StoreItemList = new ListDictionary();
             rwlStore = new CustomRWLock();

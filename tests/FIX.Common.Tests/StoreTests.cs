@@ -39,6 +39,9 @@ namespace FIX.Common.Tests
             Assert.Equal("one", store.Get(1));
             Assert.Equal("deux", store.Get(2));
             Assert.Equal("deux", store[2]);
+            store[2] = "zwei";
+            Assert.Equal("zwei", store.Get(2));
+            store[2] = "deux";
             Assert.True(store.Contains(1));
             Assert.Equal(2, store.Count());
             string[] items = (string[])store.GetItemList();
@@ -129,6 +132,24 @@ namespace FIX.Common.Tests
             }
             Assert.Null(StoreFactory.CreateArrayDictStore("a", true, 2));
             Assert.Null(StoreFactory.CreateFixedArrayDictStore("f", true, 2));
+        }
+
+        [Fact]
+        public void ValueTypeStoresListTheirItems()
+        {
+            foreach (IStoreDict store in new[] { StoreFactory.CreateDictStore("d", false, typeof(int)), StoreFactory.CreateHashStore("h", true, typeof(int)), StoreFactory.CreateHybridDictStore("y", true, 4, typeof(int)), StoreFactory.CreateHashLockStore("l", typeof(int)), StoreFactory.CreateQuickHashSyncStore("q", typeof(int), 2) })
+            {
+                store.Add("a", 5);
+                Assert.Equal(new object[] { 5 }, store.GetItemList());
+            }
+            foreach (IStoreList list in new[] { StoreFactory.CreateListStore("a", false, typeof(int)), StoreFactory.CreateListStore("b", true, typeof(int)), StoreFactory.CreateListLockStore("c", 2, typeof(int)) })
+            {
+                list.Add(5);
+                Assert.Equal(new object[] { 5 }, list.GetItemList());
+            }
+            ISortedList sorted = StoreFactory.CreateBinarySortedList("s", true, typeof(int));
+            sorted.Add(5);
+            Assert.Equal(new object[] { 5 }, sorted.GetItemList());
         }
 
         [Fact]
