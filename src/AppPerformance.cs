@@ -148,7 +148,7 @@ namespace FIX.Common
 		public IAppPerformanceCounter GetAppPerformanceCounter(string counter,string instance)
 		{
 			PerformanceCounter pc = GetPerformanceCounter(counter,instance);
-			return new AppPerformanceCounter(pc,lockObject);
+			return pc == null ? null : new AppPerformanceCounter(pc,lockObject);
 		}
 
 		private PerformanceCounter GetPerformanceCounter(string counter,string instance)

@@ -72,6 +72,7 @@ namespace FIX.Common
             PerformanceCounterCategory pCat = new PerformanceCounterCategory("Memory");
             m_PerformanceCounter.CategoryName = "Memory";
             m_PerformanceCounter.CounterName = "Available KBytes";
+            m_PerformanceCounter.InstanceName = string.Empty;
             return m_PerformanceCounter.NextValue();
         }
 
@@ -168,7 +169,7 @@ namespace FIX.Common
 
         public double GetHandleCount()
         {
-            return this.GetTotalThreadCount();
+            return this.GetHandleCount("_Total");
         }
 
         public double GetPoolNonPagedBytes(string instanceName)
@@ -395,6 +396,7 @@ namespace FIX.Common
             PerformanceCounterCategory pCat = new PerformanceCounterCategory("Objects");
             m_PerformanceCounter.CategoryName = "Objects";
             m_PerformanceCounter.CounterName = "Threads";
+            m_PerformanceCounter.InstanceName = string.Empty;
             return m_PerformanceCounter.NextValue();
         }
 
@@ -403,6 +405,7 @@ namespace FIX.Common
             PerformanceCounterCategory pCat = new PerformanceCounterCategory("Objects");
             m_PerformanceCounter.CategoryName = "Objects";
             m_PerformanceCounter.CounterName = "Processes";
+            m_PerformanceCounter.InstanceName = string.Empty;
             return m_PerformanceCounter.NextValue();
         }
 
@@ -410,7 +413,7 @@ namespace FIX.Common
         {
             double handleCount = GetHandleCount(m_ProcessName);
             double threadcount = GetThreadCount(m_ProcessName);
-            double totalProcessCount = GetTotalThreadCount();
+            double totalProcessCount = GetTotalProcessCount();
             double physicalMemoryBytes = GetAvailablePhysicalMemoryBytes();
             string str = "HandleCount=" + handleCount + "||ThreadCount = " + threadcount + "||ProcessCount=" + totalProcessCount + "|| ";
             return str;
@@ -431,11 +434,11 @@ namespace FIX.Common
             double poolNonPagedBytes = GetPoolNonPagedBytes(m_ProcessName);
             double pageFileBytes = GetPageFileBytes(m_ProcessName);
             double threadCount = GetThreadCount(m_ProcessName);
-            string str = "ProcessID =" + processId + "|| PageFaults = " + pageFaults + "||ProcessCount =" + workingSet + "||Peak Working Set =||" + peakWorkingSet + "||Paged Pool= " + poolPagedBytes + "|| Non Paged Pool= " + poolNonPagedBytes + "PageFileBytes =" + pageFileBytes + "||";
+            string str = "ProcessID =" + processId + "|| PageFaults = " + pageFaults + "||Working Set =" + workingSet + "||Peak Working Set =" + peakWorkingSet + "||Paged Pool= " + poolPagedBytes + "|| Non Paged Pool= " + poolNonPagedBytes + "||PageFileBytes =" + pageFileBytes + "||ThreadCount =" + threadCount + "||";
             return str;
         }
 
-        public float GetPercentageTimeInGC(string instanceName)
+        public double GetPercentageTimeInGC(string instanceName)
         {
             PerformanceCounterCategory pCat = new PerformanceCounterCategory(".NET CLR Memory");
             if (pCat.InstanceExists(instanceName))
@@ -448,7 +451,7 @@ namespace FIX.Common
             return 0;
         }
 
-        public float GetMessageCount(string instanceName)
+        public double GetMessageCount(string instanceName)
         {
             PerformanceCounterCategory pCat = new PerformanceCounterCategory("MSMQ Queue");
             if (pCat.InstanceExists(instanceName))

@@ -45,7 +45,7 @@ namespace FIX.Common
         {
             get
             {
-                m_MicroSeconds = (_watch.ElapsedTicks / (System.Diagnostics.Stopwatch.Frequency / 1000000));
+                m_MicroSeconds = (long)(_watch.ElapsedTicks * (1000000.0 / System.Diagnostics.Stopwatch.Frequency));
                 return m_MicroSeconds;
             }
         }

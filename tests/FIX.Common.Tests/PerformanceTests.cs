@@ -39,6 +39,8 @@ namespace FIX.Common.Tests
             }
             Assert.True(monitor.InvokeMethod("GetProcessorTime", instance) > 0);
             Assert.Equal(0, monitor.GetWorkingSet("0/none"));
+            Assert.Equal(0, monitor.InvokeMethod("GetPercentageTimeInGC", "0/none"));
+            Assert.Equal(0, monitor.InvokeMethod("GetMessageCount", "none"));
             monitor.Dispose();
 
             monitor = new PerformanceMonitor();
