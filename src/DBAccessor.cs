@@ -15,8 +15,8 @@ namespace FIX.Common
     public class DBAccessor : IDBAccessor
     {
         /// <summary>
-        /// Set by either EstablishConnection overload, with each call replacing the previous
-        /// object. It is null until then, so execute calls made before connecting fail.
+        /// Set by either EstablishConnection overload, with each call closing and replacing the
+        /// previous object. It is null until then, so execute calls made before connecting fail.
         /// </summary>
         private SqlConnection ConnectionObject;
         /// <summary>
@@ -81,6 +81,8 @@ namespace FIX.Common
             }
             try
             {
+                if (ConnectionObject != null)
+                    ConnectionObject.Close();
                 ConnectionObject = new SqlConnection(ConnectionString);
                 ConnectionObject.Open();
                 return true;
@@ -109,6 +111,8 @@ namespace FIX.Common
                 builder.Password = password;
                 builder.InitialCatalog = database;
                 string connectionString = builder.ConnectionString;
+                if (ConnectionObject != null)
+                    ConnectionObject.Close();
                 ConnectionObject = new SqlConnection(connectionString);
                 ConnectionObject.Open();
                 retVal = true;
