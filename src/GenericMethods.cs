@@ -303,9 +303,11 @@ namespace FIX.Common
             int size = Marshal.SizeOf(o);
             int rawsize = Math.Min(size, byteArray.Length);
 
-            // The whole structure is allocated and zeroed, so fields past a short array read 0.
+            // The whole structure is allocated, and zeroed for a short array, so fields past its
+            // end read 0.
             IntPtr ptr = Marshal.AllocCoTaskMem(size);
-            Marshal.Copy(new byte[size], 0, ptr, size);
+            if (rawsize < size)
+                Marshal.Copy(new byte[size], 0, ptr, size);
             Marshal.Copy(byteArray, 0, ptr, rawsize);
             o = Marshal.PtrToStructure(ptr, type);
 

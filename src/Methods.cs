@@ -271,7 +271,8 @@ namespace FIX.Common
         {
             int nBytes = Marshal.SizeOf(structType);
             IntPtr retPtr = Marshal.AllocCoTaskMem(nBytes);
-            Marshal.Copy(new byte[nBytes], 0, retPtr, nBytes);
+            if (byteArray.Length < nBytes)
+                Marshal.Copy(new byte[nBytes], 0, retPtr, nBytes);
             Marshal.Copy(byteArray, 0, retPtr, Math.Min(byteArray.Length, nBytes));
 
             object retStruct = Marshal.PtrToStructure(retPtr, structType);
@@ -284,7 +285,8 @@ namespace FIX.Common
         {
             int nBytes = Marshal.SizeOf(structType);
             IntPtr retPtr = Marshal.AllocCoTaskMem(nBytes);
-            Marshal.Copy(new byte[nBytes], 0, retPtr, nBytes);
+            if (byteArray.Length < nBytes)
+                Marshal.Copy(new byte[nBytes], 0, retPtr, nBytes);
             Marshal.Copy(byteArray, 0, retPtr, Math.Min(byteArray.Length, nBytes));
 
             Marshal.PtrToStructure(retPtr, obj);
