@@ -250,39 +250,39 @@ namespace FIX.Common
 
 		public static string GetCounters()
 		{
-            AppPerformance categoryList;
+            AppPerformance appPerformance;
 			string returnValue = string.Empty;
             for (int i = 0; i < PerformanceStore.Count(); i++)
 			{
-                categoryList = (AppPerformance)PerformanceStore[i];
-                returnValue += categoryList.GetAppCounters();
+                appPerformance = (AppPerformance)PerformanceStore[i];
+                returnValue += appPerformance.GetAppCounters();
 			}
             for (int i = 0; i < BusinessPerformanceStore.Count(); i++)
             {
-                categoryList = (AppPerformance)BusinessPerformanceStore[i];
-                returnValue += categoryList.GetAppCounters();
+                appPerformance = (AppPerformance)BusinessPerformanceStore[i];
+                returnValue += appPerformance.GetAppCounters();
             }
 			return returnValue;
 		}
 
         public static string GetCounters(PerformanceCategoryType categoryType)
         {
-            AppPerformance categoryList;
+            AppPerformance appPerformance;
             string returnValue = string.Empty;
             if (categoryType == PerformanceCategoryType.TECHNICAL)
             {
                 for (int i = 0; i < PerformanceStore.Count(); i++)
                 {
-                    categoryList = (AppPerformance)PerformanceStore[i];
-                    returnValue += categoryList.GetAppCounters();
+                    appPerformance = (AppPerformance)PerformanceStore[i];
+                    returnValue += appPerformance.GetAppCounters();
                 }
             }
             else if (categoryType == PerformanceCategoryType.BUSINESS)
             {
                 for (int i = 0; i < BusinessPerformanceStore.Count(); i++)
                 {
-                    categoryList = (AppPerformance)BusinessPerformanceStore[i];
-                    returnValue += categoryList.GetAppCounters();
+                    appPerformance = (AppPerformance)BusinessPerformanceStore[i];
+                    returnValue += appPerformance.GetAppCounters();
                 }
             }
             return returnValue;

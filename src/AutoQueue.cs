@@ -475,9 +475,9 @@ namespace FIX.Common
 					m_QueueAutoResetNormal.Set();
 				}
 			}
-			catch(Exception obx) 
+			catch(Exception ex) 
 			{  
-				Console.WriteLine(OMSException.Format(obx)); 
+				Console.WriteLine(OMSException.Format(ex)); 
 			}
 		}
 

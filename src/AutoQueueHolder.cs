@@ -56,10 +56,10 @@ namespace FIX.Common
 
         public override bool Equals(object obj)
         {
-            AutoQueueKey tempmessage = (AutoQueueKey)obj;
+            AutoQueueKey other = (AutoQueueKey)obj;
 
             // Compares names ordinally, which matches the name-based hash code.
-            return m_QueueKey == tempmessage.m_QueueKey;
+            return m_QueueKey == other.m_QueueKey;
 
         }
 

@@ -54,9 +54,9 @@ namespace FIX.Common
             int i = 0;
             int countQueue;
 
-            T tempOMSBuffer;
+            T item;
 
-            tempOMSBuffer = default(T);
+            item = default(T);
 
             while (true)
             {
@@ -77,14 +77,14 @@ namespace FIX.Common
                         {
                             if (m_NormalQueue.Count > 0)
                             {
-                                tempOMSBuffer = m_NormalQueue.Dequeue();
+                                item = m_NormalQueue.Dequeue();
                             }
                         }
 
 
                         if (RaiseEventEnqueue != null)
                         {
-                            RaiseEventEnqueue(this, tempOMSBuffer);
+                            RaiseEventEnqueue(this, item);
                         }
                     }
                     catch (Exception ex)

@@ -14,14 +14,14 @@ namespace FIX.Common
         private string _UserNewPassword;
 
         /// <summary>
-        /// function to Cryption1 the password
-        /// generates the sResultPassword (cryption string)
+        /// function to encrypt the password
+        /// generates the sResultPassword (encrypted string)
         /// </summary> 
         /// <param name="OldPassword">old password entered by user</param>
         /// <param name="NewPassword">new password entered by user</param>
-        /// <param name="Cryption_Key">key used for the cryption</param>
-        /// <param name="sResultPassword">returns the password cryptionted by the key</param>
-        /// <param name="iPasswordLenght">returns the cryptioned password lenght</param>
+        /// <param name="Cryption_Key">key used for the encryption</param>
+        /// <param name="sResultPassword">returns the password encrypted by the key</param>
+        /// <param name="iPasswordLenght">returns the encrypted password length</param>
         public void Encryption1(string OldPassword,string NewPassword, string Cryption_Key, out string sResultPassword, out int iPasswordLenght)
         {
             string sTmpPassword = "";
@@ -51,13 +51,13 @@ namespace FIX.Common
                 byte[] sCrypt_Key_Vector = Encoding.UTF8.GetBytes(sTempKey);
                 byte[] input = Encoding.UTF8.GetBytes(sTmpPassword);
 
-                 TripleDESCryptoServiceProvider TripeDesAlgo = new TripleDESCryptoServiceProvider();
-                TripeDesAlgo.Key = sCrypt_Key;
-                TripeDesAlgo.IV = sCrypt_Key_Vector;
+                 TripleDESCryptoServiceProvider TripleDesAlgo = new TripleDESCryptoServiceProvider();
+                TripleDesAlgo.Key = sCrypt_Key;
+                TripleDesAlgo.IV = sCrypt_Key_Vector;
 
-                ICryptoTransform ITransform = TripeDesAlgo.CreateEncryptor();
+                ICryptoTransform transform = TripleDesAlgo.CreateEncryptor();
 
-                byte[] result = ITransform.TransformFinalBlock(input, 0, input.Length);
+                byte[] result = transform.TransformFinalBlock(input, 0, input.Length);
 
                 sResultPassword = BitConverter.ToString(result).Replace("-", "");
                 iPasswordLenght = sResultPassword.Length;
@@ -70,14 +70,14 @@ namespace FIX.Common
         }
 
         /// <summary>
-        /// function to Cryption the password
-        /// generates the sResultPassword (cryption string)
+        /// function to encrypt the password
+        /// generates the sResultPassword (encrypted string)
         /// </summary> 
         /// <param name="OldPassword">old password entered by user</param>
         /// <param name="NewPassword">new password entered by user</param>
-        /// <param name="Cryption_Key">key used for the cryption</param>
-        /// <param name="sResultPassword">returns the password cryptionted by the key</param>
-        /// <param name="iPasswordLenght">returns the cryptioned password lenght</param>
+        /// <param name="Cryption_Key">key used for the encryption</param>
+        /// <param name="sResultPassword">returns the password encrypted by the key</param>
+        /// <param name="iPasswordLenght">returns the encrypted password length</param>
 
         public void Encryption(string OldPassword, string NewPassword, string Cryption_Key, out string sResultPassword, out int iPasswordLenght)
         {
@@ -109,13 +109,13 @@ namespace FIX.Common
                 byte[] sCrypt_Key_Vector = Encoding.UTF8.GetBytes(sTempKey);
                 byte[] input = Encoding.UTF8.GetBytes(sTmpPassword);
 
-                 TripleDESCryptoServiceProvider TripeDesAlgo = new TripleDESCryptoServiceProvider();
-                TripeDesAlgo.Key = sCrypt_Key;
-                TripeDesAlgo.IV = sCrypt_Key_Vector;
+                 TripleDESCryptoServiceProvider TripleDesAlgo = new TripleDESCryptoServiceProvider();
+                TripleDesAlgo.Key = sCrypt_Key;
+                TripleDesAlgo.IV = sCrypt_Key_Vector;
 
-                ICryptoTransform ITransform = TripeDesAlgo.CreateEncryptor();
+                ICryptoTransform transform = TripleDesAlgo.CreateEncryptor();
 
-                byte[] result = ITransform.TransformFinalBlock(input, 0, input.Length);
+                byte[] result = transform.TransformFinalBlock(input, 0, input.Length);
 
                 sResultPassword = BitConverter.ToString(result).Replace("-", "");
                 iPasswordLenght = sResultPassword.Length;

@@ -12,7 +12,7 @@ namespace FIX.Common
 
         IEnumerator CharEnumerator;
         public char[] CharArray = new char[32];
-        private static Mutex process;
+        private static Mutex instanceMutex;
 
         public GenericMethods()
         {
@@ -181,7 +181,7 @@ namespace FIX.Common
             string appName = AppDomain.CurrentDomain.BaseDirectory.Replace("\\"," ");
             appName = appName.Replace(":", " ");
 
-            process = new Mutex(true, appName, out createdNew);
+            instanceMutex = new Mutex(true, appName, out createdNew);
 
             return !createdNew;
         }

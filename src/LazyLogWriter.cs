@@ -28,7 +28,7 @@ namespace FIX.Common
 
     public class LazyLogWriter : IDisposable
     {
-        /* Singleton instance of LzayLogWriter */
+        /* Singleton instance of LazyLogWriter */
         public static LazyLogWriter Instance = new LazyLogWriter();
 
         AutoQueue lazyQueue;

@@ -182,25 +182,25 @@ namespace FIX.Common
         {
             get
             {
-                IOperationResult iesult = new OperationResult(true);
+                IOperationResult result = new OperationResult(true);
                 if (this.m_MessageQueue != null)
                 {
                     try
                     {
-                        iesult.Success = m_MessageQueue.CanRead;
-                        return iesult;
+                        result.Success = m_MessageQueue.CanRead;
+                        return result;
                     }
                     catch (MessageQueueException exc)
                     {
-                        iesult.Success = false;
-                        iesult.ErrorCode = (int)exc.ErrorCode;
-                        iesult.ErrorMsg = exc.Message;
-                        return iesult;
+                        result.Success = false;
+                        result.ErrorCode = (int)exc.ErrorCode;
+                        result.ErrorMsg = exc.Message;
+                        return result;
                     }
                 }
                 else
                 {
-                    return iesult;
+                    return result;
                 }
             }
         }
@@ -209,25 +209,25 @@ namespace FIX.Common
         {
             get
             {
-                IOperationResult iesult = new OperationResult(true);
+                IOperationResult result = new OperationResult(true);
                 if (this.m_MessageQueue != null)
                 {
                     try
                     {
-                        iesult.Success = m_MessageQueue.CanWrite;
-                        return iesult;
+                        result.Success = m_MessageQueue.CanWrite;
+                        return result;
                     }
                     catch (MessageQueueException exc)
                     {
-                        iesult.Success = false;
-                        iesult.ErrorCode = (int)exc.ErrorCode;
-                        iesult.ErrorMsg = exc.Message;
-                        return iesult;
+                        result.Success = false;
+                        result.ErrorCode = (int)exc.ErrorCode;
+                        result.ErrorMsg = exc.Message;
+                        return result;
                     }
                 }
                 else
                 {
-                    return iesult;
+                    return result;
                 }
             }
         }

@@ -688,15 +688,15 @@ namespace FIX.Common
 
         public static bool AppPrevInstanceExists()
         {
-            bool m_Mutex;
+            bool createdNew;
 
             String FullPath = System.AppDomain.CurrentDomain.BaseDirectory;
             FullPath = FullPath.Replace("\\", " ");
             FullPath = FullPath.Replace(":", " ");
 
-            process = new System.Threading.Mutex(true, FullPath, out m_Mutex);
+            m_InstanceMutex = new System.Threading.Mutex(true, FullPath, out createdNew);
 
-            if (!m_Mutex)
+            if (!createdNew)
                 return true;
             else
                 return false;
@@ -726,7 +726,7 @@ namespace FIX.Common
 
         #endregion
 
-        private static Mutex process;
+        private static Mutex m_InstanceMutex;
 
         #region Bytes
         public static unsafe void SetBytes(byte[] bytes, int offset, long value)

@@ -101,9 +101,9 @@ namespace FIX.Common
                 QuickItemHolder qholder = QuickItemHolder.New(key, item);
                 quickList[nPosToAdd] = qholder;
             }
-            catch (Exception obj)
+            catch (Exception ex)
             {
-                Console.WriteLine(obj.Message);
+                Console.WriteLine(ex.Message);
             }
         }
 

@@ -80,9 +80,9 @@ namespace FIX.Common
                 }
 
             }
-            catch( ThreadAbortException obj)
+            catch( ThreadAbortException ex)
             {
-                Console.WriteLine(obj.Message);
+                Console.WriteLine(ex.Message);
             }
         }
 
