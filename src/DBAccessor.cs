@@ -90,7 +90,7 @@ namespace FIX.Common
             catch (Exception excp)
             {
                 Console.WriteLine("Exception " + excp.Message);
-                ErrorString = excp.Message.ToString();
+                ErrorString = excp.Message;
                 // Unlike the four-argument overload, this one also stores the message for
                 // GetLastError.
                 throw new DBException(excp, "Connection Fail");
@@ -258,7 +258,7 @@ namespace FIX.Common
             } // Try ends here
             catch (Exception excp)
             {
-                this.ErrorString = excp.Message.ToString();
+                this.ErrorString = excp.Message;
                 // The null-parameter Exception thrown above is also caught here and wrapped.
                 throw new DBException(excp, "Error in Execution of Query ");
             }  // catch ends
@@ -306,7 +306,7 @@ namespace FIX.Common
             } // Try ends here
             catch (Exception excp)
             {
-                this.ErrorString = excp.Message.ToString();
+                this.ErrorString = excp.Message;
                 throw new DBException(excp, "Error in Exection of Query");
             }  // catch ends
             commandCommand = null;
@@ -345,7 +345,7 @@ namespace FIX.Common
             } // Try ends here
             catch (Exception excp)
             {
-                this.ErrorString = excp.Message.ToString();
+                this.ErrorString = excp.Message;
                 throw new DBException(excp, "Error in Execution on Non-Query");
             }  // catch ends
             commandData = null;
@@ -388,7 +388,7 @@ namespace FIX.Common
             } // Try ends here
             catch (Exception excp)
             {
-                this.ErrorString = excp.Message.ToString();
+                this.ErrorString = excp.Message;
                 throw new DBException(excp, "Error");
             }  // catch ends
             scmData = null;
@@ -422,7 +422,7 @@ namespace FIX.Common
             }
             catch (Exception excp)
             {
-                this.ErrorString = excp.Message.ToString();
+                this.ErrorString = excp.Message;
                 throw new DBException(excp, "Update Fail");
             }
             dataSqlCommand = null;

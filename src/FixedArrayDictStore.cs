@@ -167,7 +167,7 @@ namespace FIX.Common
 					// CompareTo.
 					if (element.KeyEquals(key) == 0)
 					{
-						return (IArrayItem)element;
+						return element;
 					}
 				}
 			}

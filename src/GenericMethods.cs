@@ -296,9 +296,7 @@ namespace FIX.Common
         public static Object BytesToObject(Byte[] byteArray, Type type)
         {
 
-            Object o = null;
-
-            o = Activator.CreateInstance(type,true);
+            Object o = Activator.CreateInstance(type,true);
 
             int size = Marshal.SizeOf(o);
             int rawsize = Math.Min(size, byteArray.Length);

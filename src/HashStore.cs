@@ -71,8 +71,7 @@ namespace FIX.Common
         }
         public virtual object Get(object key)
         {
-            object o = m_StoreItemList[key];
-            return o;
+            return m_StoreItemList[key];
         }
 
         public virtual void Add(object key, object storeItem)
@@ -101,8 +100,7 @@ namespace FIX.Common
             {
                 if (key != null)
                 {
-                    object o = m_StoreItemList[key];
-                    return o;
+                    return m_StoreItemList[key];
                 }
                 else
                 {

@@ -67,7 +67,6 @@ namespace FIX.Common
 
         public void LazyWrite(TraceLog traceLog, string message)
         {
-            DateTime dt = System.DateTime.Now;
             LogTracer l = new LogTracer(traceLog, message);
             lazyQueue.Add(l, PRIORITY.NORMAL);
         }

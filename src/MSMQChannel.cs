@@ -372,9 +372,7 @@ namespace FIX.Common
         {
             get
             {
-                int count = -1;
-                count = m_MessageQueue.GetAllMessages().Length;
-                return count;
+                return m_MessageQueue.GetAllMessages().Length;
             }
         }
         public bool Execute(MSMQ_ACTION action)
@@ -508,8 +506,7 @@ namespace FIX.Common
         {
             try
             {
-                System.Messaging.Message msg = m_MessageQueue.Receive();
-                return msg;
+                return m_MessageQueue.Receive();
             }
             catch (MessageQueueException exp)
             {

@@ -195,7 +195,7 @@ namespace FIX.Common
 
         public static byte[] GetByteArray(string data, int dataLen)
         {
-            string sPad = new string(' ', dataLen - (int)(data.Length + 1));
+            string sPad = new string(' ', dataLen - (data.Length + 1));
             data = data + sPad + '\0';
             byte[] bytData = Encoding.ASCII.GetBytes(data);
             return bytData;
@@ -321,7 +321,7 @@ namespace FIX.Common
             if (upper)
                 return strDate.ToUpper();
             else
-                return strDate.ToString();
+                return strDate;
         }
 
         /// <summary>
@@ -339,7 +339,7 @@ namespace FIX.Common
             if (upper)
                 return strDate.ToUpper();
             else
-                return strDate.ToString();
+                return strDate;
         }
 
         public static string FormatPrice(object o, int places)
@@ -504,8 +504,7 @@ namespace FIX.Common
 
         public static Int64 GetApplMsgID(Int64 lMsgID)
         {
-            long onvalue = IPAddress.HostToNetworkOrder(lMsgID);
-            return onvalue;
+            return IPAddress.HostToNetworkOrder(lMsgID);
         }
 
         public static void PadLeft(int dataLen, byte[] buffer, int offset)

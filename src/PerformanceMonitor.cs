@@ -69,7 +69,6 @@ namespace FIX.Common
 
         public double GetAvailablePhysicalMemoryBytes()
         {
-            PerformanceCounterCategory pCat = new PerformanceCounterCategory("Memory");
             m_PerformanceCounter.CategoryName = "Memory";
             m_PerformanceCounter.CounterName = "Available KBytes";
             m_PerformanceCounter.InstanceName = string.Empty;
@@ -316,7 +315,6 @@ namespace FIX.Common
         #region Processor Performance
         public double GetPrivilegedTime()
         {
-            PerformanceCounterCategory pCat = new PerformanceCounterCategory("Processor");
             m_PerformanceCounter.CategoryName = "Processor";
             m_PerformanceCounter.CounterName = "% Privileged Time";
             m_PerformanceCounter.InstanceName = "_Total";
@@ -325,7 +323,6 @@ namespace FIX.Common
 
         public double GetUserTime()
         {
-            PerformanceCounterCategory pCat = new PerformanceCounterCategory("Processor");
             m_PerformanceCounter.CategoryName = "Processor";
             m_PerformanceCounter.CounterName = "% User Time";
             m_PerformanceCounter.InstanceName = "_Total";
@@ -334,7 +331,6 @@ namespace FIX.Common
 
         public double GetUserTime(string instanceName)
         {
-            PerformanceCounterCategory pCat = new PerformanceCounterCategory("Process");
             m_PerformanceCounter.CategoryName = "Process";
             m_PerformanceCounter.CounterName = "% User Time";
             m_PerformanceCounter.InstanceName = instanceName;
@@ -343,7 +339,6 @@ namespace FIX.Common
 
         public double GetProcessorTime()
         {
-            PerformanceCounterCategory pCat = new PerformanceCounterCategory("Processor");
             m_PerformanceCounter.CategoryName = "Processor";
             m_PerformanceCounter.CounterName = "% Processor Time";
             m_PerformanceCounter.InstanceName = "_Total";
@@ -352,7 +347,6 @@ namespace FIX.Common
 
         public double GetProcessorTime(string instanceName)
         {
-            PerformanceCounterCategory pCat = new PerformanceCounterCategory("Process");
             m_PerformanceCounter.CategoryName = "Process";
             m_PerformanceCounter.CounterName = "% Processor Time";
             m_PerformanceCounter.InstanceName = instanceName;
@@ -393,7 +387,6 @@ namespace FIX.Common
         #region GLOBAL COUNTERS
         public double GetTotalThreadCount()
         {
-            PerformanceCounterCategory pCat = new PerformanceCounterCategory("Objects");
             m_PerformanceCounter.CategoryName = "Objects";
             m_PerformanceCounter.CounterName = "Threads";
             m_PerformanceCounter.InstanceName = string.Empty;
@@ -402,7 +395,6 @@ namespace FIX.Common
 
         public double GetTotalProcessCount()
         {
-            PerformanceCounterCategory pCat = new PerformanceCounterCategory("Objects");
             m_PerformanceCounter.CategoryName = "Objects";
             m_PerformanceCounter.CounterName = "Processes";
             m_PerformanceCounter.InstanceName = string.Empty;
