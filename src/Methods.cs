@@ -312,7 +312,7 @@ namespace FIX.Common
 
         public static DateTime GetDateTime(int Seconds)
         {
-            return DateTime.Parse("01-01-1970").AddSeconds(Seconds);
+            return FromTime.AddSeconds(Seconds);
         }
 
         public static string FormatDate(string formatStyle, DateTime dateToFormat, Boolean upper)
@@ -477,7 +477,7 @@ namespace FIX.Common
 
         public static long GetTimeNanoSeconds(DateTime dt)
         {
-            long lMillisecs = (long)(dt - DateTime.Parse("01-01-1970")).TotalMilliseconds;
+            long lMillisecs = (long)(dt - dteBaseETI).TotalMilliseconds;
             return lMillisecs*1000000;
         }
 
@@ -525,7 +525,7 @@ namespace FIX.Common
         public static void FillMemoryStream(int value, MemoryStream stream)
         {
             Methods.PadLeft(value, Methods.FillByteNum, 0);
-            stream.Write(Methods.FillByteNum, 0, 5);
+            stream.Write(Methods.FillByteNum, 0, Methods.FillByteNum.Length);
         }
 
         public static string PadLeftex(int i)
